@@ -1,0 +1,153 @@
+using ElriVel.Exceptions;
+using ElriVel.Helpers;
+using ElriVel.Models.Results;
+using ElriVelModels.Enums;
+using Microsoft.AspNetCore.Mvc;
+using Newtonsoft.Json;
+
+namespace ElriVel.Controllers
+{
+    [Route($"api")]
+    [ApiController]
+    public class WishlistOwnerController : ControllerBase
+    {
+        private readonly Microsoft.Extensions.Configuration.IConfiguration configuration = null;
+        private readonly Microsoft.Extensions.Logging.ILogger<WishlistOwnerController> logger = null;
+
+        public WishlistOwnerController(Microsoft.Extensions.Configuration.IConfiguration configuration,
+            Microsoft.Extensions.Logging.ILogger<WishlistOwnerController> logger)
+        {
+            this.configuration = configuration;
+            this.logger = logger;
+        }
+
+
+        [Route("wishlistOwner")]
+        [HttpGet]
+        public async Task<IActionResult> GetWishlistOwner(string wishlistCode)
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(wishlistCode))
+                {
+                    throw new WishlistException("Wishlist code cannot be null!");
+                }
+
+
+                #region Check configuration
+
+                if (configuration.GetSection("BravaDorApiURI") != null)
+                {
+                    if (string.IsNullOrEmpty(configuration.GetValue<string>("BravaDorApiURI")))
+                    {
+                        throw new Exception("BravaDorApi not configured!");
+                    }
+                }
+                else
+                {
+                    throw new Exception("BravaDorApi not configured!");
+                }
+
+                #endregion
+
+
+                GetWishlistOwnerResult responseObject = new GetWishlistOwnerResult();
+
+                try
+                {
+
+                    logger.LogInformation("Getting wishlist owner..");
+                    #region Get wishlist owner from bravaDor Api
+
+                    string APIResult = await RestAPIHelper.GetFromURIAsync($"{configuration.GetValue<string>("BravaDorApiURI")}/api/EOrders/GetWishlistOwner?wishlistCode={Uri.EscapeDataString(wishlistCode)}");
+                    #endregion
+
+
+                    #region Deserialization
+
+                    responseObject = JsonConvert.DeserializeObject<GetWishlistOwnerResult>(APIResult, new JsonSerializerSettings
+                    {
+                        Error = delegate (object sender, Newtonsoft.Json.Serialization.ErrorEventArgs args)
+                        {
+                            args.ErrorContext.Handled = true;
+                            throw new WishlistException(args.ErrorContext.Error.Message);
+                        }
+                    });
+
+                    #endregion
+                }
+                catch (WishlistException)
+                {
+                    throw new WishlistException("Unexpected API response! Please check the BravaDor API url!");
+                }
+                catch (Exception ex)
+                {
+                    throw new Exception(ex.Message);
+                }
+
+
+                return new ContentResult()
+                {
+                    Content = JsonConvert.SerializeObject(new Models.Results.RestAPIResult
+                    {
+                        Data = responseObject.WishlistOwnerName,
+                        ResultCode = responseObject.ResultCode,
+                        ResultMessage = responseObject.ResultMessage
+                    }),
+                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    StatusCode = (int)responseObject.ResultCode
+
+                };
+            }
+            catch (WishlistException wEx)
+            {
+                logger.LogInformation(wEx.Message);
+                return new ContentResult()
+                {
+                    Content = JsonConvert.SerializeObject(new Models.Results.RestAPIResult
+                    {
+                        Data = null,
+                        ResultCode = ResultCodes.BadRequest,
+                        ResultMessage = wEx.Message
+                    }),
+                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BadRequest
+
+                };
+            }
+            catch (AggregateException aEx)
+            {
+                logger.LogInformation(aEx.Message);
+                return new ContentResult()
+                {
+                    Content = JsonConvert.SerializeObject(new Models.Results.RestAPIResult
+                    {
+                        Data = null,
+                        ResultCode = ResultCodes.BadRequest,
+                        ResultMessage = aEx.Message
+                    }),
+                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BadRequest
+
+                };
+            }
+            catch (Exception ex)
+            {
+                logger.LogInformation(ex.Message);
+                return new ContentResult()
+                {
+                    Content = JsonConvert.SerializeObject(new Models.Results.RestAPIResult
+                    {
+                        Data = null,
+                        ResultCode = ResultCodes.InternalServerError,
+                        ResultMessage = ex.Message
+                    }),
+                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.InternalServerError
+
+                };
+            }
+
+        }
+    }
+}

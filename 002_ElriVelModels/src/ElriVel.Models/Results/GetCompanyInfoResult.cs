@@ -1,0 +1,7 @@
+namespace ElriVel.Models.Results
+{
+	public class GetCompanyInfoResult: GenericResult
+	{
+        public Company Company { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ElriVel.Models.Results
+{
+	public class GetRegionCodesResult : GenericResult
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace ElriVel.Models.Results
+{
+	public class GetStoreInfoResult: GenericResult
+	{
+       public Store Store { get; set; }
+    }
+}

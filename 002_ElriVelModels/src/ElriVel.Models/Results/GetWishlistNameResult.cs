@@ -1,0 +1,7 @@
+namespace ElriVel.Models.Results
+{
+	public class GetWishlistNameResult : GenericResult
+	{
+        public string WishlistName { get; set; }
+    }
+}

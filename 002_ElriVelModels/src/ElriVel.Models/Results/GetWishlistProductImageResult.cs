@@ -1,0 +1,8 @@
+namespace ElriVel.Models.Results
+{
+	public class GetWishlistProductImageResult: GenericResult
+	{
+        public string ImageIcon { get; set; }
+        
+    }
+}

@@ -1,0 +1,7 @@
+namespace ElriVel.Models.Results
+{
+	public class GetWorkOrderNumberResult: GenericResult
+	{
+        public int OrderNumber { get; set; }
+    }
+}

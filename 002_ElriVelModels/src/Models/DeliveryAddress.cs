@@ -1,0 +1,9 @@
+namespace ElriVelModels
+{
+    public class DeliveryAddress
+    {
+        public DeliveryAddress()
+        {
+        }
+    }
+}

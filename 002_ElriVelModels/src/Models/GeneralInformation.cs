@@ -1,0 +1,9 @@
+namespace ElriVelModels
+{
+    public class GeneralInformation
+    {
+        public GeneralInformation()
+        {
+        }
+    }
+}

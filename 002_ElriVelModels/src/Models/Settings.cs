@@ -1,0 +1,7 @@
+namespace ElriVelModels
+{
+    public class Settings
+    {
+        public string Language { get; set; } = "EN";
+    }
+}
