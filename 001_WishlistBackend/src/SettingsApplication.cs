@@ -11,7 +11,7 @@ namespace ElriVel
 
         public static Settings Settings { get; set; }
         public static string SettingsFile { get; } =
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\IPosWishlist\settings.json";
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IPosWishlist", "settings.json");
 
         static SettingsApplication()
         {

@@ -15,7 +15,7 @@ namespace ElriVel
     public class Startup
     {
         public IConfiguration Configuration { get; }
-        public static String LogDir { get; } = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\IPosWishlist\Logs";
+        public static String LogDir { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IPosWishlist", "Logs");
 
         public Startup(IConfiguration configuration)
         {
@@ -49,7 +49,7 @@ namespace ElriVel
             }
 
             //Set up log
-            loggerFactory.AddFile($@"{LogDir}\Log_{DateTime.Now:yyyy-MM-dd}.txt");
+            loggerFactory.AddFile(Path.Combine(LogDir, $"Log_{DateTime.Now:yyyy-MM-dd}.txt"));
             app.UseHttpsRedirection();
             app.UseStaticFiles();
             app.UseSpaStaticFiles(new StaticFileOptions { RequestPath = "/ClientApp/build" });

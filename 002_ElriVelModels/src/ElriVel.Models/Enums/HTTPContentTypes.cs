@@ -7,6 +7,10 @@ namespace ElriVelModels.Enums
         [Description("application/json")]
         APPLICATION_JSON,
         [Description("application/xml")]
-        APPLICATION_XML
+        APPLICATION_XML,
+        [Description("application/json")]
+        Json = APPLICATION_JSON,
+        [Description("application/json")]
+        ApplicationJSON = APPLICATION_JSON
     }
 }
