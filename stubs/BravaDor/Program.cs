@@ -16,11 +16,11 @@ var app = builder.Build();
 IResult Answer(GenericResult result) =>
     Results.Content(JsonConvert.SerializeObject(result), "application/json", null, (int)result.ResultCode);
 
-IResult Failure(ResultCodes resultCode, string message) =>
-    Answer(new GenericResult { ResultCode = resultCode, ResultMessage = message });
+GenericResult Failure(ResultCodes resultCode, string message) =>
+    new GenericResult { ResultCode = resultCode, ResultMessage = message };
 
 IResult Find<T>(Dictionary<string, T> items, string key, string what, Func<T, GenericResult> found) =>
-    items.TryGetValue(key ?? "", out var item) ? Answer(found(item)) : Failure(ResultCodes.RESOURCE_NOT_FOUND, $"{what} {key} not found.");
+    Answer(items.TryGetValue(key ?? "", out var item) ? found(item) : Failure(ResultCodes.RESOURCE_NOT_FOUND, $"{what} {key} not found."));
 
 IResult FindWishlist(string wishlistCode, Func<Wishlist, GenericResult> found) =>
     Find(data.Wishlists, wishlistCode, "Wishlist", found);
@@ -48,8 +48,11 @@ app.MapGet("/api/EOrders/GetWishlistOwner", (string wishlistCode) => FindWishlis
 app.MapPost("/api/EOrders/UpdateWishlist", async (string wishlistCode, HttpRequest request) =>
 {
     var reservation = JsonConvert.DeserializeObject<WishlistProductReservation>(await new StreamReader(request.Body).ReadToEndAsync());
-    if (!data.Wishlists.TryGetValue(wishlistCode ?? "", out var wishlist))
-        return Failure(ResultCodes.RESOURCE_NOT_FOUND, $"Wishlist {wishlistCode} not found.");
+    return FindWishlist(wishlistCode, wishlist => Reserve(wishlistCode, wishlist, reservation));
+});
+
+GenericResult Reserve(string wishlistCode, Wishlist wishlist, WishlistProductReservation reservation)
+{
     if (reservation?.WishlistCartProducts == null || reservation.WishlistCartProducts.Count == 0)
         return Failure(ResultCodes.BAD_REQUEST, "The reservation has no products.");
 
@@ -80,23 +83,23 @@ app.MapPost("/api/EOrders/UpdateWishlist", async (string wishlistCode, HttpReque
             OrderDetails = reservation.WishlistCartProducts,
             OrderNumber = workOrders.Count + 1
         });
-        return Answer(new SaveWorkOrderResult
+        return new SaveWorkOrderResult
         {
             ResultCode = ResultCodes.OK,
             ResultMessage = $"Work order {workOrders.Count} saved for wishlist {wishlistCode}.",
             OrderId = orderId
-        });
+        };
     }
-});
+}
 
 app.MapGet("/api/EOrders/GetOrderNumber", (string wishlistCode) =>
 {
     lock (workOrders)
     {
         var workOrder = workOrders.LastOrDefault(order => order.Barcode == wishlistCode);
-        return workOrder == null
+        return Answer(workOrder == null
             ? Failure(ResultCodes.RESOURCE_NOT_FOUND, $"No work order saved for wishlist {wishlistCode}.")
-            : Answer(new GetWorkOrderNumberResult { ResultCode = ResultCodes.OK, ResultMessage = "OK", OrderNumber = workOrder.OrderNumber });
+            : new GetWorkOrderNumberResult { ResultCode = ResultCodes.OK, ResultMessage = "OK", OrderNumber = workOrder.OrderNumber });
     }
 });
 
