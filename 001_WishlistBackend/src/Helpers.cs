@@ -31,7 +31,7 @@ namespace ElriVel
             {
                 if (string.IsNullOrEmpty(url)) throw new ArgumentNullException(Resources.ApiURLCannotBeNull);
 
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 client.Timeout = TimeSpan.FromMinutes(10);
                 using var response = await client.GetAsync(url);
                 return response.Content.ReadAsStringAsync().Result;
@@ -42,7 +42,7 @@ namespace ElriVel
                 if (dataToSend == null) throw new ArgumentNullException(Resources.MissingDataToSend);
                 if (string.IsNullOrEmpty(uri)) throw new ArgumentNullException("Api url cannot be null!");
 
-                var client = new HttpClient(); client.Timeout = TimeSpan.FromMinutes(10);
+                using var client = new HttpClient(); client.Timeout = TimeSpan.FromMinutes(10);
                 using var response = await client.PostAsync(uri, dataToSend);
                 return response.Content.ReadAsStringAsync().Result;
             }

@@ -1,5 +1,7 @@
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using ElriVel.Helpers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -130,5 +132,25 @@ public class WishlistTests(BackendFixture backend)
     public async Task WishlistOwner()
     {
         Assert.Equal("Luca Bianchi", (await backend.Client.GetResult("api/wishlistOwner?wishlistCode=WL2002")).Result.Data);
+    }
+
+    [Theory]
+    [InlineData("GET")]
+    [InlineData("POST")]
+    public async Task ACallToBravaDorClosesItsConnectionWhenDone(string method)
+    {
+        using var bravaDor = new TcpListener(IPAddress.Loopback, 0);
+        bravaDor.Start();
+        var uri = $"http://127.0.0.1:{((IPEndPoint)bravaDor.LocalEndpoint).Port}/EOrders/GetOrderNotes";
+        var call = method == "GET" ? RestAPIHelper.GetFromURIAsync(uri) : RestAPIHelper.PostDataAsync(new StringContent("{}"), uri);
+
+        using var connection = await bravaDor.AcceptSocketAsync();
+        var buffer = new byte[4096];
+        await connection.ReceiveAsync(buffer);
+        await connection.SendAsync("HTTP/1.1 200 OK\r\nContent-Length: 2\r\n\r\nok"u8.ToArray());
+        Assert.Equal("ok", await call);
+
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        while (await connection.ReceiveAsync(buffer, SocketFlags.None, timeout.Token) > 0) { }
     }
 }
