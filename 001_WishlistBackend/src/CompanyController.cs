@@ -54,11 +54,11 @@ namespace ElriVel.Controllers
                 {                    
                     Content = JsonConvert.SerializeObject(new RestAPIResult
                     {
-                        ResultCode = ResultCodes.ResultSuccess,
+                        ResultCode = ResultCodes.OK,
                         ResultMessage = "OK",
                         Data = JsonConvert.SerializeObject(new { data = result.Company })
                     }),
-                    ContentType = HTTPContentTypes.ApplicationJSON.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)System.Net.HttpStatusCode.OK
                 };
                 
@@ -70,11 +70,11 @@ namespace ElriVel.Controllers
                 {
                     Content = JsonConvert.SerializeObject(new RestAPIResult
                     {
-                        ResultCode = ResultCodes.ResultFailureWithMessage,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = ex.Message,
                         Data = "EN"
                     }),
-                    ContentType = HTTPContentTypes.ApplicationJSON.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)System.Net.HttpStatusCode.InternalServerError
                 };
             }
@@ -85,11 +85,11 @@ namespace ElriVel.Controllers
                 {
                     Content = JsonConvert.SerializeObject(new RestAPIResult
                     {
-                        ResultCode = ResultCodes.ResultFailureWithMessage,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = ex.Message,
                         Data = "EN"
                     }),
-                    ContentType = HTTPContentTypes.ApplicationJSON.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)System.Net.HttpStatusCode.InternalServerError
                 };
             }
@@ -100,11 +100,11 @@ namespace ElriVel.Controllers
                 {
                     Content = JsonConvert.SerializeObject(new RestAPIResult
                     {
-                        ResultCode = ResultCodes.ResultFailureWithMessage,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = ex.Message,
                         Data = "EN"
                     }),
-                    ContentType = HTTPContentTypes.ApplicationJSON.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)System.Net.HttpStatusCode.InternalServerError
                 };
             }

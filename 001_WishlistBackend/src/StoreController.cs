@@ -54,11 +54,11 @@ namespace ElriVel.Controllers
                 {
                     Content = JsonConvert.SerializeObject(new RestAPIResult
                     {
-                        ResultCode = ResultCodes.ResultSuccess,
+                        ResultCode = ResultCodes.OK,
                         ResultMessage = "OK",
                         Data = JsonConvert.SerializeObject(new { data = result.Store })
                     }),
-                    ContentType = HTTPContentTypes.ApplicationJSON.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)System.Net.HttpStatusCode.OK
                 };
             }
@@ -69,11 +69,11 @@ namespace ElriVel.Controllers
                 {
                     Content = JsonConvert.SerializeObject(new RestAPIResult
                     {
-                        ResultCode = ResultCodes.ResultFailureWithMessage,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = ex.Message,
                         Data = "EN"
                     }),
-                    ContentType = HTTPContentTypes.ApplicationJSON.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)System.Net.HttpStatusCode.InternalServerError
                 };
             }
@@ -84,11 +84,11 @@ namespace ElriVel.Controllers
                 {
                     Content = JsonConvert.SerializeObject(new RestAPIResult
                     {
-                        ResultCode = ResultCodes.ResultFailureWithMessage,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = ex.Message,
                         Data = "EN"
                     }),
-                    ContentType = HTTPContentTypes.ApplicationJSON.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)System.Net.HttpStatusCode.InternalServerError
                 };
             }
@@ -99,11 +99,11 @@ namespace ElriVel.Controllers
                 {
                     Content = JsonConvert.SerializeObject(new RestAPIResult
                     {
-                        ResultCode = ResultCodes.ResultFailureWithMessage,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = ex.Message,
                         Data = "EN"
                     }),
-                    ContentType = HTTPContentTypes.ApplicationJSON.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)System.Net.HttpStatusCode.InternalServerError
                 };
             }

@@ -67,7 +67,7 @@ namespace ElriVel.Controllers
                     throw new Exception(error.Message);
                 }
 
-                if (getWishlistOrderDetails!.ResultCode != ResultCodes.EverythingOk)
+                if (getWishlistOrderDetails!.ResultCode != ResultCodes.OK)
                 {
                     throw new WishlistException(getWishlistOrderDetails.ResultMessage!);
                 }
@@ -103,7 +103,7 @@ namespace ElriVel.Controllers
                     var responseDescriptionContent = ((ContentResult)await GetWishlistProductDescription(orderDetail.Barcode!)).Content;
                     var resultDescription = JsonConvert.DeserializeObject<RestAPIResult>(responseDescriptionContent!);
 
-                    if (resultDescription!.ResultCode == ResultCodes.EverythingOk)
+                    if (resultDescription!.ResultCode == ResultCodes.OK)
                     {
                         resultDescription.Data = resultDescription.Data!.Replace("\"", "");
                         resultDescription.Data = resultDescription.Data.Replace("\\n", Environment.NewLine).Replace("\\r", "");
@@ -118,7 +118,7 @@ namespace ElriVel.Controllers
                     var responseImageContent = ((ContentResult)await GetWishlistProductImageIcon(orderDetail.Barcode!)).Content;
                     var resultProductImageBase64 = JsonConvert.DeserializeObject<RestAPIResult>(responseImageContent!);
 
-                    if (resultProductImageBase64!.ResultCode == ResultCodes.EverythingOk)
+                    if (resultProductImageBase64!.ResultCode == ResultCodes.OK)
                     {
                         wishlistProduct.ImageIcon = resultProductImageBase64.Data!.Replace("\"", "");
                     }
@@ -144,7 +144,7 @@ namespace ElriVel.Controllers
                         ResultCode = getWishlistOrderDetails.ResultCode,
                         ResultMessage = getWishlistOrderDetails.ResultMessage
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)getWishlistOrderDetails.ResultCode!,
                 };
             }
@@ -156,11 +156,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (AggregateException error)
@@ -171,11 +171,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (Exception error)
@@ -186,11 +186,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.UnexpectedServerError,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.UnexpectedServerError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR,
                 };
             }
         }
@@ -247,7 +247,7 @@ namespace ElriVel.Controllers
                         ResultCode = getWishlistResult.ResultCode,
                         ResultMessage = getWishlistResult.ResultMessage
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)getWishlistResult!.ResultCode!,
                 };
             }
@@ -259,11 +259,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (AggregateException error)
@@ -274,11 +274,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (Exception error)
@@ -289,11 +289,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.UnexpectedServerError,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.UnexpectedServerError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR,
                 };
             }
         }
@@ -350,7 +350,7 @@ namespace ElriVel.Controllers
                         ResultCode = getWishlistProductDescriptionResult.ResultCode,
                         ResultMessage = getWishlistProductDescriptionResult.ResultMessage
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)getWishlistProductDescriptionResult!.ResultCode!,
                 };
             }
@@ -362,11 +362,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (AggregateException error)
@@ -377,11 +377,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (Exception error)
@@ -392,11 +392,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.UnexpectedServerError,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.UnexpectedServerError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR,
                 };
             }
         }
@@ -453,7 +453,7 @@ namespace ElriVel.Controllers
                         ResultCode = getWishlistProductImageResult.ResultCode,
                         ResultMessage = getWishlistProductImageResult.ResultMessage
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)getWishlistProductImageResult!.ResultCode!,
                 };
             }
@@ -465,11 +465,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (AggregateException error)
@@ -480,11 +480,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (Exception error)
@@ -495,11 +495,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.UnexpectedServerError,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.UnexpectedServerError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR,
                 };
             }
         }
@@ -555,7 +555,7 @@ namespace ElriVel.Controllers
                         ResultCode = getWorkOrderNumberResult.ResultCode,
                         ResultMessage = getWorkOrderNumberResult.ResultMessage
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)getWorkOrderNumberResult!.ResultCode!,
                 };
             }
@@ -567,11 +567,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (AggregateException error)
@@ -582,11 +582,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (Exception error)
@@ -597,11 +597,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.UnexpectedServerError,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.UnexpectedServerError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR,
                 };
             }
         }
@@ -671,10 +671,10 @@ namespace ElriVel.Controllers
                 }
 
                 this.logger.LogInformation($"Updating wishlist..");
-                var responseContent = await RestAPIHelper.PostDataAsync(new StringContent(JsonConvert.SerializeObject(wishlistProductReservation), Encoding.UTF8, HTTPContentTypes.Json.GetDescriptionString()!), $"{configuration.GetValue<string>("BravaDorApiURI")}/api/EOrders/UpdateWishlist?wishlistCode={Uri.EscapeDataString(wishlistProductReservation.WishlistBarcode)}");
+                var responseContent = await RestAPIHelper.PostDataAsync(new StringContent(JsonConvert.SerializeObject(wishlistProductReservation), Encoding.UTF8, HTTPContentTypes.APPLICATION_JSON.GetDescriptionString()!), $"{configuration.GetValue<string>("BravaDorApiURI")}/api/EOrders/UpdateWishlist?wishlistCode={Uri.EscapeDataString(wishlistProductReservation.WishlistBarcode)}");
                 var saveWorkOrderResult = JsonConvert.DeserializeObject<SaveWorkOrderResult>(responseContent);
 
-                if (saveWorkOrderResult!.ResultCode != ResultCodes.EverythingOk)
+                if (saveWorkOrderResult!.ResultCode != ResultCodes.OK)
                 {
                     throw new WishlistException(saveWorkOrderResult!.ResultMessage!);
                 }
@@ -687,8 +687,8 @@ namespace ElriVel.Controllers
                         ResultMessage = saveWorkOrderResult.ResultMessage,
                         Data = null
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = 200,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.OK,
                 };
 
             }
@@ -700,11 +700,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = nullexception.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (WishlistException error)
@@ -715,11 +715,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.GeneralError,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.GeneralError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST,
                 };
             }
             catch (Exception error)
@@ -730,11 +730,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new RestAPIResult()
                     {
                         Data = null,
-                        ResultCode = ResultCodes.UnexpectedServerError,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = error.Message,
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.UnexpectedServerError,
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR,
                 };
             }
         }

@@ -34,7 +34,7 @@ public class WishlistSettingsController(IConfiguration configuration, ILogger<Wi
             {
                 Content = JsonConvert.SerializeObject(new RestAPIResult
                 {
-                    ResultCode = ResultCodes.HTTP200,
+                    ResultCode = ResultCodes.OK,
                     ResultMessage = "OK",
                     Data = JsonConvert.SerializeObject(new
                     {
@@ -42,7 +42,7 @@ public class WishlistSettingsController(IConfiguration configuration, ILogger<Wi
                     })
                 }),
                 ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
-                StatusCode = 200
+                StatusCode = (int)ResultCodes.OK
             };
         }
         catch (ArgumentNullException ex)
@@ -52,12 +52,12 @@ public class WishlistSettingsController(IConfiguration configuration, ILogger<Wi
             {
                 Content = JsonConvert.SerializeObject(new RestAPIResult
                 {
-                    ResultCode = ResultCodes.HTTP500,
+                    ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                     ResultMessage = ex.Message,
                     Data = "EN"
                 }),
                 ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
-                StatusCode = 500
+                StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR
             };
         }
         catch (WishlistException ex)
@@ -67,12 +67,12 @@ public class WishlistSettingsController(IConfiguration configuration, ILogger<Wi
             {
                 Content = JsonConvert.SerializeObject(new RestAPIResult
                 {
-                    ResultCode = ResultCodes.HTTP500,
+                    ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                     ResultMessage = ex.Message,
                     Data = "EN"
                 }),
                 ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
-                StatusCode = 500
+                StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR
             };
         }
         catch (Exception ex)
@@ -82,12 +82,12 @@ public class WishlistSettingsController(IConfiguration configuration, ILogger<Wi
             {
                 Content = JsonConvert.SerializeObject(new RestAPIResult
                 {
-                    ResultCode = ResultCodes.HTTP500,
+                    ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                     ResultMessage = ex.Message,
                     Data = "EN"
                 }),
                 ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
-                StatusCode = 500
+                StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR
             };
         }
     }

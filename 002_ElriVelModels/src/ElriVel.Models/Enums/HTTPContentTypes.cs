@@ -7,10 +7,6 @@ namespace ElriVelModels.Enums
         [Description("application/json")]
         APPLICATION_JSON,
         [Description("application/xml")]
-        APPLICATION_XML,
-        [Description("application/json")]
-        Json = APPLICATION_JSON,
-        [Description("application/json")]
-        ApplicationJSON = APPLICATION_JSON
+        APPLICATION_XML
     }
 }

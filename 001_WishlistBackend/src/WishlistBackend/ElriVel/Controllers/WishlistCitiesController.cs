@@ -94,7 +94,7 @@ namespace ElriVel.Controllers
                         ResultCode = responseObject.ResultCode,
                         ResultMessage = responseObject.ResultCode.ToString()
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)responseObject.ResultCode
 
                 };
@@ -107,11 +107,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new Models.Results.RestAPIResult
                     {
                         Data = null,
-                        ResultCode = ResultCodes.BadRequest,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = wEx.Message
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.BadRequest
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST
 
                 };
             }
@@ -123,11 +123,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new Models.Results.RestAPIResult
                     {
                         Data = null,
-                        ResultCode = ResultCodes.BadRequest,
+                        ResultCode = ResultCodes.BAD_REQUEST,
                         ResultMessage = aEx.Message
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.BadRequest
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.BAD_REQUEST
 
                 };
             }
@@ -139,11 +139,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new Models.Results.RestAPIResult
                     {
                         Data = null,
-                        ResultCode = ResultCodes.InternalServerError,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = ex.Message
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.InternalServerError
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR
 
                 };
             }

@@ -57,7 +57,7 @@ namespace ElriVel.Controllers
                         ResultCode = ResultCodes.OK,
                         ResultMessage = "OK"
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)ResultCodes.OK
 
                 };
@@ -70,11 +70,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new Models.Results.RestAPIResult
                     {
                         Data = null,
-                        ResultCode = ResultCodes.InternalServerError,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = aEx.Message
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.InternalServerError
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR
 
                 };
             }
@@ -86,11 +86,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new Models.Results.RestAPIResult
                     {
                         Data = null,
-                        ResultCode = ResultCodes.InternalServerError,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = ex.Message
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.InternalServerError
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR
 
                 };
             }
@@ -120,7 +120,7 @@ namespace ElriVel.Controllers
                         ResultCode = ResultCodes.OK,
                         ResultMessage = "OK"
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
                     StatusCode = (int)ResultCodes.OK
 
                 };
@@ -133,11 +133,11 @@ namespace ElriVel.Controllers
                     Content = JsonConvert.SerializeObject(new Models.Results.RestAPIResult
                     {
                         Data = null,
-                        ResultCode = ResultCodes.InternalServerError,
+                        ResultCode = ResultCodes.INTERNAL_SERVER_ERROR,
                         ResultMessage = ex.Message
                     }),
-                    ContentType = HTTPContentTypes.Json.GetDescriptionString(),
-                    StatusCode = (int)ResultCodes.InternalServerError
+                    ContentType = HTTPContentTypes.APPLICATION_JSON.GetDescriptionString(),
+                    StatusCode = (int)ResultCodes.INTERNAL_SERVER_ERROR
 
                 };
             }
