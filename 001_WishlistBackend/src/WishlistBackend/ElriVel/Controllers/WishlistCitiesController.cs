@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace ElriVel.Controllers
 {
-    [Route($"api")]
+    [Route("api")]
     [ApiController]
     public class WishlistCitiesController : ControllerBase
     {

@@ -13,7 +13,7 @@ using System.Resources;
 
 namespace ElriVel.Controllers
 {
-    [Route($"api/configurations")]
+    [Route("api/configurations")]
     [ApiController]
     public class WishlistConfigurationsController : ControllerBase
     {

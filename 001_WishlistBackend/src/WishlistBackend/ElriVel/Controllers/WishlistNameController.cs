@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 
 namespace ElriVel.Controllers
 {
-    [Route($"api")]
+    [Route("api")]
     [ApiController]
     public class WishlistNameController : ControllerBase
     {
