@@ -16,8 +16,7 @@ namespace ElriVel
         {
             public static string GetDescriptionString(this HTTPContentTypes contentTypes)
             {
-                var attributes = (DescriptionAttribute[])contentTypes.GetType(
-                  ).GetField(contentTypes.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false);
+                var attributes = (DescriptionAttribute[])contentTypes.GetType().GetField(contentTypes.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false);
 
                 if (attributes.Length == 0) return String.Empty;
 
@@ -42,7 +41,8 @@ namespace ElriVel
                 if (dataToSend == null) throw new ArgumentNullException(Resources.MissingDataToSend);
                 if (string.IsNullOrEmpty(uri)) throw new ArgumentNullException("Api url cannot be null!");
 
-                using var client = new HttpClient(); client.Timeout = TimeSpan.FromMinutes(10);
+                using var client = new HttpClient();
+                client.Timeout = TimeSpan.FromMinutes(10);
                 using var response = await client.PostAsync(uri, dataToSend);
                 return response.Content.ReadAsStringAsync().Result;
             }
